@@ -1,0 +1,1247 @@
+using Microsoft.Win32;
+using Renci.SshNet;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace TWS_Update_Utility
+{
+  public class frmUtility : Form
+  {
+    public const int DES_KEY_LEN = 8;
+    public const int DES_TEXT_LEN = 16;
+    public const string gstrCyrptoMatrix = "CryptoMatrix.dll";
+    public const string gstrKey1 = "XXXXXXXX";
+    public const short gshtDES_TEXT_LEN = 16;
+    public const short gshtDIR_REV_OBFUSCATE = 1;
+    private int ftpPort;
+    private WebClient webclient = (WebClient) null;
+    private static SftpClient mobjRencii = (SftpClient) null;
+    private string ftpUserId = string.Empty;
+    private string ftpPassword = string.Empty;
+    private string ftpServer = string.Empty;
+    private string User_Id = string.Empty;
+    private string Password = string.Empty;
+    private string Server = string.Empty;
+    private string Port = string.Empty;
+    private string LDBpath = string.Empty;
+    private string version_no = string.Empty;
+    private string RemotePath = string.Empty;
+    private string LDBDirectory = string.Empty;
+    private string installationPath = string.Empty;
+    private object registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS Securities Trading V14", "InstallLocation", (object) string.Empty);
+    private string FirstDefaultLocalinstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
+    private string SecondDefaultLocalInstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
+    private FolderBrowserDialog fbd = new FolderBrowserDialog();
+    private static string Xmlfilename = "LoginParameters.xml";
+    private static string RestrictXmlfilename = "Restrict.xml";
+    private static string AppStartupPath = Convert.ToString(Application.StartupPath).Trim();
+    private string XmlPathWithName = Convert.ToString(Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
+    private static string filename = "Filename.txt";
+    private string FileNameTXTPath = Convert.ToString(Application.StartupPath + "\\" + frmUtility.filename).Trim();
+    private List<string> RestrictList = new List<string>();
+    private string ComponentsPath = frmUtility.AppStartupPath + "\\Downloaded Components";
+    private float NumOfLines;
+    private float NumOfFilesCounter;
+    private bool isFileDownloaded;
+    private bool isFileReplaced;
+    private IContainer components;
+    private Label lblIP;
+    private Label lblPort;
+    private Label lblPassword;
+    private TextBox txtPassword;
+    private TextBox txtPort;
+    private TextBox txtServer;
+    private Button btnReplace;
+    private RadioButton rbtnLocal;
+    private RadioButton rbtnServer;
+    private Label lblUserId;
+    private TextBox txtUserId;
+    private Button btnDltLdb;
+    private Button btnGetFiles;
+    private ProgressBar prbProgress;
+    private Label lblStatus;
+    private RadioButton rbFTP;
+    private RadioButton rbSFTP;
+    private GroupBox gbDownloadMethod;
+    private BackgroundWorker backgroundWorker1;
+    private GroupBox frpAppType;
+    private RadioButton rdoIpo;
+    private RadioButton rdoTws;
+
+    private event frmUtility.SetTextCallBack writeFileNameEvent;
+
+    private event frmUtility.EnableDisableButton EnableDisableButtonEvent;
+
+    private event frmUtility.EnableDisableProgressBar EnableDisableProgressBarEvent;
+
+    public frmUtility() => this.InitializeComponent();
+
+    [DllImport("CryptoMatrix.dll", EntryPoint = "f")]
+    public static extern int f(ref frmUtility.DESSTRUCT DES, ref byte pString, int Direction);
+
+    [DllImport("CryptoMatrix.dll", EntryPoint = "DES3_Decrypt")]
+    public static extern int DES3_Decrypt(ref frmUtility.DESSTRUCT DES);
+
+    private bool ReplaceFiles()
+    {
+      string empty1 = string.Empty;
+      string path1 = string.Empty;
+      string path2 = string.Empty;
+      string path4 = string.Empty;
+      string empty2 = string.Empty;
+      string str1 = this.installationPath;
+      string str2 = string.Empty;
+      string str3 = "true";
+      FileStream fileStream = (FileStream) null;
+      StreamReader streamReader = (StreamReader) null;
+      string str4 = frmUtility.AppStartupPath + "\\Backup";
+      this.lblStatus.Text = "Replacing Files...";
+      try
+      {
+        if (this.isFileReplaced)
+          this.isFileReplaced = false;
+        if (!Directory.Exists(str4))
+          Directory.CreateDirectory(str4);
+        fileStream = new FileStream(this.FileNameTXTPath, FileMode.Open);
+        streamReader = new StreamReader((Stream) fileStream);
+        while (!streamReader.EndOfStream)
+        {
+          this.lblStatus.Text = "Replacing Files...";
+          string[] strArray = streamReader.ReadLine().Split('|');
+          if (strArray.Length != 0)
+          {
+            empty1 = strArray[0].Trim();
+          }
+          else
+          {
+            this.lblStatus.Text = "FileName incorrect.";
+            continue;
+          }
+          if (strArray.Length > 1)
+          {
+            empty2 = strArray[1].Trim();
+            if (string.IsNullOrEmpty(empty2))
+              this.LogInformation(empty1, "Copying to default path: " + this.installationPath);
+            else
+              this.LogInformation(empty1, "Copying to specified path: " + empty2);
+          }
+          else
+          {
+            this.lblStatus.Text = "FilePath incorrect.";
+            continue;
+          }
+          if (strArray.Length > 2)
+          {
+            str3 = strArray[2].Trim();
+            this.LogInformation(empty1, "Value of using InstallPath: " + str3);
+          }
+          if ("true".Equals(empty1.Trim().ToLower()))
+          {
+            str2 = empty2;
+            if (!Directory.Exists(str2))
+              Directory.CreateDirectory(str2);
+          }
+          else if ("false".Equals(empty1.Trim().ToLower()))
+          {
+            this.installationPath = str1;
+          }
+          else
+          {
+            if ("false".Equals(str3.Trim().ToLower()))
+              this.installationPath = str1;
+            else if ("true".Equals(str3.Trim().ToLower()))
+              this.installationPath = str2;
+            path1 = this.installationPath;
+            str4 = frmUtility.AppStartupPath + "\\Backup";
+            if (!string.IsNullOrEmpty(empty2))
+            {
+              path1 += empty2;
+              str4 += empty2;
+            }
+            if (!Directory.Exists(path1))
+              Directory.CreateDirectory(path1);
+            if (!Directory.Exists(str4))
+              Directory.CreateDirectory(str4);
+            path2 = Path.Combine(path1, empty1);
+            string path3 = Path.Combine(str4, empty1);
+            if (File.Exists(path2))
+              File.Copy(path2, path3, true);
+            path4 = Path.Combine(this.ComponentsPath, empty1);
+            if (File.Exists(path4))
+              File.Copy(path4, path2, true);
+          }
+        }
+        streamReader.Close();
+        fileStream.Close();
+        this.writeFileNameEvent.BeginInvoke("Files Replaced", (AsyncCallback) null, (object) null);
+        this.isFileReplaced = true;
+        if (!Directory.Exists(this.LDBDirectory))
+        {
+          this.btnReplace.Enabled = true;
+          this.frpAppType.Enabled = true;
+        }
+        this.LogInformation("ReplaceFiles()", "Files replaced successfully");
+        return this.isFileReplaced;
+      }
+      catch (Exception ex)
+      {
+        this.lblStatus.Text = "Couldn't replace files.";
+        this.LogInformation("Exception Occured", ex.ToString());
+        this.btnReplace.Enabled = true;
+        this.frpAppType.Enabled = true;
+        return this.isFileReplaced;
+      }
+      finally
+      {
+        streamReader.Close();
+        fileStream.Close();
+      }
+    }
+
+    private bool isRestricted()
+    {
+      DateTime now = DateTime.Now;
+      string dayOfWeek = now.DayOfWeek.ToString();
+      DateTime dateTime1 = DateTime.Parse(DateTime.Now.ToString("HH:mm"));
+      bool flag = false;
+      try
+      {
+        this.ReadRestrictConfigSetting(frmUtility.RestrictXmlfilename);
+        DateTime dateTime2 = DateTime.Parse(this.RestrictList[0]);
+        DateTime dateTime3 = DateTime.Parse(this.RestrictList[1]);
+        if (this.RestrictList.Contains(dayOfWeek))
+        {
+          if (dateTime1.TimeOfDay > dateTime2.TimeOfDay && dateTime1.TimeOfDay < dateTime3.TimeOfDay)
+          {
+            int num = (int) MessageBox.Show("FTP not allowed at current time", "Error");
+            flag = true;
+          }
+          return flag;
+        }
+        return flag;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        flag = true;
+        return flag;
+      }
+    }
+
+    private void ReadRestrictConfigSetting(string restrictXmlfilename)
+    {
+      try
+      {
+        XmlDocument doc = new XmlDocument();
+        doc.Load(restrictXmlfilename);
+        this.RestrictList.Clear();
+        foreach (XmlNode selectNode in doc.DocumentElement.SelectNodes("/RestrictionParameters"))
+        {
+          string innerText1 = selectNode.SelectSingleNode("StartTime").InnerText;
+          if (!this.RestrictList.Contains(innerText1))
+            this.RestrictList.Add(innerText1);
+          string innerText2 = selectNode.SelectSingleNode("EndTime").InnerText;
+          if (!this.RestrictList.Contains(innerText2))
+            this.RestrictList.Add(innerText2);
+          string innerText3 = selectNode.SelectSingleNode("monday").InnerText;
+          if (!this.RestrictList.Contains(innerText3))
+            this.RestrictList.Add(innerText3);
+          string innerText4 = selectNode.SelectSingleNode("tuesday").InnerText;
+          if (!this.RestrictList.Contains(innerText4))
+            this.RestrictList.Add(innerText4);
+          string innerText5 = selectNode.SelectSingleNode("wednesday").InnerText;
+          if (!this.RestrictList.Contains(innerText5))
+            this.RestrictList.Add(innerText5);
+          string innerText6 = selectNode.SelectSingleNode("thursday").InnerText;
+          if (!this.RestrictList.Contains(innerText6))
+            this.RestrictList.Add(innerText6);
+          string innerText7 = selectNode.SelectSingleNode("friday").InnerText;
+          if (!this.RestrictList.Contains(innerText7))
+            this.RestrictList.Add(innerText7);
+        }
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+    }
+
+    private bool DownloadRestrictFile()
+    {
+      string str1 = string.Empty;
+      string str2 = string.Empty;
+      this.ftpUserId = this.txtUserId.Text;
+      byte[] numArray = this.HexToBin(this.txtPassword.Text);
+      string str3 = Encoding.Default.GetString(numArray);
+      this.ftpPassword = this.vbRf(str3);
+      this.ftpServer = this.txtServer.Text;
+      bool flag = true;
+      try
+      {
+        if (!string.IsNullOrEmpty(this.txtPort.Text.Trim()))
+          this.ftpPort = Convert.ToInt32(this.txtPort.Text.Trim());
+        if (!this.DownloadFile(frmUtility.RestrictXmlfilename, ref frmUtility.AppStartupPath))
+        {
+          str1 = "Download for " + frmUtility.RestrictXmlfilename + " failed";
+          str2 = "Error";
+          this.LogInformation(frmUtility.RestrictXmlfilename, str1);
+          int num = (int) MessageBox.Show(str1, str2);
+          flag = false;
+          this.btnReplace.Enabled = true;
+          this.frpAppType.Enabled = true;
+        }
+        return flag;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        flag = false;
+        return flag;
+      }
+    }
+
+    private bool DownloadFTPFiles()
+    {
+      this.isFileDownloaded = false;
+      this.ftpUserId = this.txtUserId.Text;
+      byte[] numArray = this.HexToBin(this.txtPassword.Text);
+      string str1 = Encoding.Default.GetString(numArray);
+      this.ftpPassword = this.vbRf(str1);
+      this.ftpServer = this.txtServer.Text;
+      string empty1 = string.Empty;
+      string empty2 = string.Empty;
+      string empty3 = string.Empty;
+      FileStream fileStream = (FileStream) null;
+      StreamReader streamReader = (StreamReader) null;
+      this.lblStatus.Text = "Downloading files...";
+      try
+      {
+        try
+        {
+          if (!string.IsNullOrEmpty(this.txtPort.Text.Trim()))
+            this.ftpPort = Convert.ToInt32(this.txtPort.Text.Trim());
+          if (!Directory.Exists(this.ComponentsPath))
+            Directory.CreateDirectory(this.ComponentsPath);
+        }
+        catch (Exception ex)
+        {
+          this.LogInformation("Exception Occured", ex.ToString());
+        }
+        fileStream = new FileStream(this.FileNameTXTPath, FileMode.Open);
+        streamReader = new StreamReader((Stream) fileStream);
+        this.TotalNumberOfFiles(streamReader);
+        streamReader.BaseStream.Seek(0L, SeekOrigin.Begin);
+        while (!streamReader.EndOfStream)
+        {
+          string[] strArray = streamReader.ReadLine().Split('|');
+          if (strArray.Length != 0)
+          {
+            empty1 = strArray[0].Trim();
+          }
+          else
+          {
+            this.lblStatus.Text = "FileName incorrect.";
+            continue;
+          }
+          if (!"true".Equals(empty1.Trim().ToLower()) && !"false".Equals(empty1.Trim().ToLower()))
+          {
+            if (this.DownloadFile(empty1, ref this.ComponentsPath))
+            {
+              empty2 = "File downloaded successfully";
+              this.LogInformation(empty1, empty2);
+            }
+            else
+            {
+              empty2 = "Download for " + empty1 + " failed";
+              empty3 = "Error";
+              this.LogInformation(empty1, empty2);
+              int num = (int) MessageBox.Show(empty2, empty3);
+              this.isFileDownloaded = false;
+              streamReader.Close();
+              fileStream.Close();
+              this.btnReplace.Enabled = true;
+              this.frpAppType.Enabled = true;
+              return this.isFileDownloaded;
+            }
+          }
+        }
+        streamReader.Close();
+        fileStream.Close();
+        this.isFileDownloaded = true;
+        this.lblStatus.Text = "Download operation completed";
+        this.prbProgress.Visible = false;
+        return this.isFileDownloaded;
+      }
+      catch (Exception ex)
+      {
+        this.lblStatus.Text = "Couldn't do ftp/sftp. Check logs.";
+        this.LogInformation("Exception Occured", ex.ToString());
+        this.btnReplace.Enabled = true;
+        this.frpAppType.Enabled = true;
+        return this.isFileDownloaded;
+      }
+      finally
+      {
+        streamReader.Close();
+        fileStream.Close();
+        this.DisconnectFromServer();
+      }
+    }
+
+    private bool SetInstallPath()
+    {
+      bool flag = false;
+      try
+      {
+        if (Directory.Exists(this.FirstDefaultLocalinstallpath))
+        {
+          this.installationPath = this.FirstDefaultLocalinstallpath;
+          this.LogInformation("FirstDefaultLocalinstallpath", this.installationPath);
+          flag = true;
+        }
+        else if (Directory.Exists(this.SecondDefaultLocalInstallpath))
+        {
+          this.installationPath = this.SecondDefaultLocalInstallpath;
+          this.LogInformation("SecondDefaultLocalinstallpath", this.installationPath);
+          flag = true;
+        }
+        else if (!string.IsNullOrEmpty(this.registryinstallpath.ToString()))
+        {
+          this.installationPath = this.registryinstallpath.ToString();
+          this.LogInformation("registryinstallpath", this.installationPath);
+          flag = true;
+        }
+        else
+        {
+          this.fbd.Description = "Please select the TWS application installation folder";
+          if (this.fbd.ShowDialog() == DialogResult.OK)
+          {
+            this.installationPath = this.fbd.SelectedPath;
+            this.LogInformation("User Selected Path", this.installationPath);
+            flag = true;
+          }
+        }
+        return flag;
+      }
+      catch (Exception ex)
+      {
+        this.lblStatus.Text = "Couldn't set installation path.";
+        this.LogInformation("Exception Occured", ex.ToString());
+        this.btnReplace.Enabled = true;
+        this.frpAppType.Enabled = true;
+        return flag;
+      }
+    }
+
+    private void DeleteLDB()
+    {
+      try
+      {
+        if (!Directory.Exists(this.LDBDirectory))
+          return;
+        this.lblStatus.Text = "Deleting LDB...";
+        Directory.Delete(this.LDBDirectory, true);
+        this.lblStatus.Text = "LDB Deleted successfully";
+        this.btnReplace.Enabled = true;
+        this.frpAppType.Enabled = true;
+        this.LogInformation("DeleteLDB()", "LDB deleted successfully");
+      }
+      catch (Exception ex)
+      {
+        this.lblStatus.Text = "Couldn't delete LDB";
+        this.LogInformation("Exception Occured", ex.ToString());
+        this.btnReplace.Enabled = true;
+        this.frpAppType.Enabled = true;
+      }
+    }
+
+    private bool FtpFileDownload(
+      string pstrServer,
+      string ftpUserid,
+      string ftpPassword,
+      string pstrftpFile,
+      string pstrLocalFile,
+      string Filename)
+    {
+      lock (this)
+      {
+        bool flag = false;
+        try
+        {
+          try
+          {
+            if (File.Exists(pstrLocalFile))
+              File.Delete(pstrLocalFile);
+          }
+          catch (Exception ex)
+          {
+            this.LogInformation("Exception Occured", ex.ToString());
+          }
+          string source = pstrftpFile;
+          if (this.ConnectToServer(ftpUserid, ftpPassword))
+          {
+            this.lblStatus.Text = "Downloading " + Filename;
+            this.webclient.DownloadFile(source, pstrLocalFile);
+            this.lblStatus.Text = "Downloaded " + Filename;
+            flag = true;
+          }
+          else
+            this.lblStatus.Text = "Unable to connect to server";
+        }
+        catch (Exception ex)
+        {
+          this.LogInformation("Exception Occured", ex.ToString());
+        }
+        return flag;
+      }
+    }
+
+    private bool ConnectToServer(string ftpUserid, string ftpPassword)
+    {
+      bool flag = false;
+      try
+      {
+        if (this.webclient == null)
+        {
+          this.webclient = new WebClient();
+          this.webclient.Credentials = (ICredentials) new NetworkCredential(ftpUserid, ftpPassword);
+          this.webclient.Proxy = (IWebProxy) null;
+          flag = true;
+        }
+        else if (this.webclient != null)
+          flag = true;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured: ConnectToServer", ex.ToString());
+      }
+      return flag;
+    }
+
+    private bool SftpSocketConnect(
+      string ftpUserid,
+      string ftpPassword,
+      string ftpHost,
+      int ftpPort)
+    {
+      bool flag = false;
+      try
+      {
+        if (frmUtility.mobjRencii == null || !frmUtility.mobjRencii.IsConnected)
+        {
+          if (ftpPort != 0)
+            frmUtility.mobjRencii = new SftpClient(ftpHost, ftpPort, ftpUserid, ftpPassword);
+          else
+            frmUtility.mobjRencii = new SftpClient(ftpHost, ftpUserid, ftpPassword);
+          frmUtility.mobjRencii.Connect();
+          flag = true;
+        }
+        else if (frmUtility.mobjRencii.IsConnected)
+          flag = true;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured: SftpSocketConnect", ex.ToString());
+      }
+      return flag;
+    }
+
+    private bool DisconnectFromServer()
+    {
+      bool flag = false;
+      try
+      {
+        if (this.rbFTP.Checked)
+        {
+          if (this.webclient != null)
+          {
+            this.webclient.Dispose();
+            flag = false;
+          }
+        }
+        else if (frmUtility.mobjRencii != null && frmUtility.mobjRencii.IsConnected)
+        {
+          frmUtility.mobjRencii.Disconnect();
+          flag = false;
+        }
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured: ConnectToServer", ex.ToString());
+      }
+      return flag;
+    }
+
+    private bool DownloadFile(string pstrFileName, ref string pstrLocalFileName)
+    {
+      bool flag = false;
+      try
+      {
+        if (this.rbFTP.Checked)
+        {
+          string pstrftpFile = "ftp://" + this.ftpServer + "//" + this.RemotePath.Trim();
+          flag = this.FtpFileDownload(this.ftpServer, this.ftpUserId, this.ftpPassword, pstrftpFile + "\\" + pstrFileName, pstrLocalFileName + "\\" + pstrFileName, pstrFileName);
+        }
+        else
+        {
+          string serverFilePath = this.RemotePath.Trim();
+          flag = this.SFTPFileDownload(this.ftpServer, this.ftpPort, this.ftpUserId, this.ftpPassword, serverFilePath + pstrFileName, pstrLocalFileName + "\\" + pstrFileName, pstrFileName);
+        }
+        return flag;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        flag = false;
+        return flag;
+      }
+    }
+
+    private bool SFTPFileDownload(
+      string ftpServer,
+      int ftpPort,
+      string ftpUserId,
+      string ftpPassword,
+      string serverFilePath,
+      string pstrLocalFileName,
+      string pstrFileName)
+    {
+      bool flag = false;
+      Stream stream = (Stream) null;
+      try
+      {
+        if (frmUtility.mobjRencii != null && frmUtility.mobjRencii.IsConnected)
+        {
+          if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
+          {
+            stream = (Stream) File.OpenWrite(pstrLocalFileName);
+            frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
+            stream.Close();
+            flag = true;
+          }
+        }
+        else
+        {
+          this.SftpSocketConnect(ftpUserId, ftpPassword, ftpServer, ftpPort);
+          if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
+          {
+            stream = (Stream) File.OpenWrite(pstrLocalFileName);
+            frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
+            stream.Close();
+            flag = true;
+          }
+        }
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        flag = false;
+      }
+      finally
+      {
+        stream.Close();
+      }
+      return flag;
+    }
+
+    private string vbRf(string lstrCipherText)
+    {
+      string lstrPlainText = null;
+      frmUtility.DESSTRUCT DES;
+      DES.Key1 = (char[]) null;
+      DES.Key2 = (char[]) null;
+      DES.Key3 = (char[]) null;
+      DES.PlainText = (char[]) null;
+      DES.CipherText = (char[]) null;
+      byte[] numArray = (byte[]) null;
+      try
+      {
+        if (!string.IsNullOrEmpty(lstrCipherText.Trim()))
+        {
+          numArray = Encoding.Default.GetBytes(lstrCipherText);
+          frmUtility.f(ref DES, ref numArray[0], 1);
+          DES.PlainText = this.getString(DES.PlainText).PadRight(16).ToCharArray();
+          DES.Key1 = frmUtility.gstrKey1.ToCharArray();
+          frmUtility.DES3_Decrypt(ref DES);
+          lstrPlainText = this.getString(DES.PlainText).Trim();
+        }
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+      finally
+      {
+        numArray = (byte[]) null;
+      }
+      return lstrPlainText;
+    }
+
+    private string getString(char[] pchrValue)
+    {
+      try
+      {
+        string[] strArray = new string(pchrValue).Trim(new char[2]
+        {
+          char.MinValue,
+          ' '
+        }).Split(char.MinValue);
+        return strArray.Length != 0 ? strArray[0] : string.Empty;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured in bwDownloader.", ex.ToString());
+        return string.Empty;
+      }
+    }
+
+    private byte[] HexToBin(string lstrStrg)
+    {
+      byte[] numArray1 = new byte[Convert.ToInt32(lstrStrg.Length / 2)];
+      int index = 0;
+      try
+      {
+        for (int startIndex = 0; startIndex <= lstrStrg.Length - 1; startIndex += 2)
+        {
+          int num = Convert.ToInt32(lstrStrg.Substring(startIndex, 2), 16);
+          numArray1[index] = Convert.ToByte(num);
+          ++index;
+        }
+        return numArray1;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        byte[] numArray2 = (byte[]) null;
+        return numArray2;
+      }
+    }
+
+    private void ReadConfigSetting(string pstrApplicationPath)
+    {
+      try
+      {
+        XmlDocument doc = new XmlDocument();
+        doc.Load(pstrApplicationPath);
+        foreach (XmlNode selectNode in doc.DocumentElement.SelectNodes("/LoginParameters"))
+        {
+          this.User_Id = selectNode.SelectSingleNode("User_Id").InnerText;
+          this.Password = selectNode.SelectSingleNode("Password").InnerText;
+          this.Server = selectNode.SelectSingleNode("Server").InnerText;
+          this.Port = selectNode.SelectSingleNode("Port").InnerText;
+          this.RemotePath = selectNode.SelectSingleNode("remotePath").InnerText;
+          this.LDBpath = selectNode.SelectSingleNode("LDBpath").InnerText;
+          this.version_no = selectNode.SelectSingleNode("version_no").InnerText;
+        }
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+    }
+
+    private void LogInformation(string ftpfilename, string printmessage)
+    {
+      TextWriter textWriter = (TextWriter) File.AppendText(frmUtility.AppStartupPath + "\\log.txt");
+      try
+      {
+        string str1 = ftpfilename;
+        string str2 = printmessage;
+        textWriter.WriteLine("=============================================================================================================");
+        textWriter.WriteLine("Request time: " + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
+        textWriter.WriteLine("Filename: " + str1);
+        textWriter.WriteLine("Message: " + str2);
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+      finally
+      {
+        textWriter.Close();
+      }
+    }
+
+    private bool DownloadFilenameFile()
+    {
+      string str1 = string.Empty;
+      string str2 = string.Empty;
+      bool flag = true;
+      try
+      {
+        if (!this.DownloadFile(frmUtility.filename, ref frmUtility.AppStartupPath))
+        {
+          str1 = "Download for " + frmUtility.filename + " failed";
+          str2 = "Error";
+          this.LogInformation(frmUtility.filename, str1);
+          int num = (int) MessageBox.Show(str1, str2);
+          flag = false;
+          this.btnReplace.Enabled = true;
+          this.frpAppType.Enabled = true;
+        }
+        return flag;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        flag = false;
+        return flag;
+      }
+    }
+
+    private void writeFileName(string text)
+    {
+      try
+      {
+        if (this.InvokeRequired)
+          this.Invoke((Delegate) new frmUtility.SetTextCallBack(this.writeFileName), (object) text);
+        else
+          this.lblStatus.Text = text;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured in bwDownloader.", ex.ToString());
+      }
+    }
+
+    private void metEnableDisableProgressBar(bool enableDisablePrb)
+    {
+      try
+      {
+        if (this.InvokeRequired)
+          this.Invoke((Delegate) new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar), (object) enableDisablePrb);
+        else
+          this.prbProgress.Visible = enableDisablePrb;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured in bwDownloader.", ex.ToString());
+      }
+    }
+
+    private void metEnableDisableButtononForm(bool enableDisable)
+    {
+      try
+      {
+        if (this.InvokeRequired)
+          this.Invoke((Delegate) new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm), (object) enableDisable);
+        else
+          this.btnReplace.Enabled = enableDisable;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured in bwDownloader.", ex.ToString());
+      }
+    }
+
+    private void TotalNumberOfFiles(StreamReader reader)
+    {
+      try
+      {
+        while (reader.ReadLine() != null)
+          ++this.NumOfLines;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+    }
+
+    private void Subscribe()
+    {
+      try
+      {
+        this.writeFileNameEvent += new frmUtility.SetTextCallBack(this.writeFileName);
+        this.EnableDisableButtonEvent += new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm);
+        this.EnableDisableProgressBarEvent += new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar);
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+    }
+
+    private void UnSubscribe()
+    {
+      try
+      {
+        this.writeFileNameEvent -= new frmUtility.SetTextCallBack(this.writeFileName);
+        this.EnableDisableButtonEvent -= new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm);
+        this.EnableDisableProgressBarEvent -= new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar);
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+    }
+
+    private void frmLogon_Load(object sender, EventArgs e)
+    {
+      this.ReadConfigSetting(this.XmlPathWithName);
+      this.txtUserId.Text = this.User_Id;
+      this.txtServer.Text = this.Server;
+      this.txtPassword.Text = this.Password;
+      this.txtPort.Text = this.Port;
+      this.rbtnLocal.Visible = false;
+      this.rbtnLocal.Enabled = false;
+      this.rbtnServer.Visible = false;
+      this.rbtnServer.Enabled = false;
+      this.btnDltLdb.Visible = false;
+      this.btnDltLdb.Enabled = false;
+      this.btnGetFiles.Visible = false;
+      this.btnGetFiles.Enabled = false;
+      this.prbProgress.Visible = false;
+      this.lblStatus.TextAlign = ContentAlignment.MiddleCenter;
+      this.rdoTws.Checked = true;
+      try
+      {
+        if (string.IsNullOrEmpty(this.LDBDirectory))
+          this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString() + "\\" + this.LDBpath + this.version_no;
+        this.Subscribe();
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+      }
+    }
+
+    private void btnReplace_Click(object sender, EventArgs e)
+    {
+      this.btnReplace.Enabled = false;
+      this.lblStatus.Text = string.Empty;
+      this.frpAppType.Enabled = false;
+      try
+      {
+        if (!this.DownloadRestrictFile() || this.isRestricted())
+          return;
+        if (this.DownloadFilenameFile())
+        {
+          if (!this.SetInstallPath() || !this.DownloadFTPFiles() || !this.ReplaceFiles())
+            return;
+          this.DeleteLDB();
+          this.lblStatus.Text = "Operation completed successfully";
+        }
+        else
+        {
+          this.frpAppType.Enabled = true;
+          this.btnReplace.Enabled = true;
+        }
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured", ex.ToString());
+        this.btnReplace.Enabled = true;
+        this.frpAppType.Enabled = true;
+      }
+    }
+
+    private void frmUtility_FormClosing(object sender, FormClosingEventArgs e) => this.UnSubscribe();
+
+    private void lblStatus_MouseMove(object sender, MouseEventArgs e) => this.lblStatus.Text = string.Empty;
+
+    private void rbSFTP_CheckedChanged(object sender, EventArgs e)
+    {
+      try
+      {
+        this.txtPort.Enabled = !this.rbSFTP.Checked ? false : true;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured: rbSFTP_CheckedChanged", ex.ToString());
+      }
+    }
+
+    private void rdoIpo_CheckedChanged(object sender, EventArgs e)
+    {
+      try
+      {
+        if (!this.rdoIpo.Checked)
+          return;
+        this.rdoTws.Checked = false;
+        this.registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS IPOT V14", "InstallLocation", (object) string.Empty);
+        this.FirstDefaultLocalinstallpath = "C:\\Program Files\\OBDAVIO BaNCS IPO Trading V1.3\\OBDAVIO BaNCS IPO Trading-INDIA (IPOT Workstation)";
+        this.SecondDefaultLocalInstallpath = "C:\\Program Files (x86)\\OBDAVIO BaNCS IPO Trading V1.3\\OBDAVIO BaNCS IPO Trading-INDIA (IPOT Workstation)";
+        frmUtility.Xmlfilename = "LoginParametersIPO.xml";
+        frmUtility.RestrictXmlfilename = "RestrictIPO.xml";
+        this.XmlPathWithName = Convert.ToString(Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
+        frmUtility.filename = "FilenameIPO.txt";
+        this.FileNameTXTPath = Convert.ToString(Application.StartupPath + "\\" + frmUtility.filename).Trim();
+        this.ReadConfigSetting(this.XmlPathWithName);
+        this.txtUserId.Text = this.User_Id;
+        this.txtServer.Text = this.Server;
+        this.txtPassword.Text = this.Password;
+        this.txtPort.Text = this.Port;
+        this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString() + "\\" + this.LDBpath + this.version_no;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured: rdoTws_CheckedChanged", ex.ToString());
+      }
+    }
+
+    private void rdoTws_CheckedChanged(object sender, EventArgs e)
+    {
+      try
+      {
+        if (!this.rdoTws.Checked)
+          return;
+        this.rdoIpo.Checked = false;
+        this.registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS Securities Trading V14", "InstallLocation", (object) string.Empty);
+        this.FirstDefaultLocalinstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
+        this.SecondDefaultLocalInstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
+        frmUtility.Xmlfilename = "LoginParameters.xml";
+        frmUtility.RestrictXmlfilename = "Restrict.xml";
+        this.XmlPathWithName = Convert.ToString(Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
+        frmUtility.filename = "Filename.txt";
+        this.FileNameTXTPath = Convert.ToString(Application.StartupPath + "\\" + frmUtility.filename).Trim();
+        this.ReadConfigSetting(this.XmlPathWithName);
+        this.txtUserId.Text = this.User_Id;
+        this.txtServer.Text = this.Server;
+        this.txtPassword.Text = this.Password;
+        this.txtPort.Text = this.Port;
+        this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString() + "\\" + this.LDBpath + this.version_no;
+      }
+      catch (Exception ex)
+      {
+        this.LogInformation("Exception Occured: rdoTws_CheckedChanged", ex.ToString());
+      }
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && this.components != null)
+        this.components.Dispose();
+      base.Dispose(disposing);
+    }
+
+    private void InitializeComponent()
+    {
+      this.lblIP = new Label();
+      this.lblPort = new Label();
+      this.lblPassword = new Label();
+      this.txtPassword = new TextBox();
+      this.txtPort = new TextBox();
+      this.txtServer = new TextBox();
+      this.btnReplace = new Button();
+      this.rbtnLocal = new RadioButton();
+      this.rbtnServer = new RadioButton();
+      this.lblUserId = new Label();
+      this.txtUserId = new TextBox();
+      this.btnDltLdb = new Button();
+      this.btnGetFiles = new Button();
+      this.prbProgress = new ProgressBar();
+      this.lblStatus = new Label();
+      this.rbFTP = new RadioButton();
+      this.rbSFTP = new RadioButton();
+      this.gbDownloadMethod = new GroupBox();
+      this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
+      this.frpAppType = new GroupBox();
+      this.rdoIpo = new RadioButton();
+      this.rdoTws = new RadioButton();
+      this.gbDownloadMethod.SuspendLayout();
+      this.frpAppType.SuspendLayout();
+      this.SuspendLayout();
+      this.lblIP.AutoSize = true;
+      this.lblIP.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte) 0);
+      this.lblIP.Location = new Point(15, 46);
+      this.lblIP.Name = "lblIP";
+      this.lblIP.Size = new Size(38, 13);
+      this.lblIP.TabIndex = 0;
+      this.lblIP.Text = "Server";
+      this.lblPort.AutoSize = true;
+      this.lblPort.Location = new Point(70, 48);
+      this.lblPort.Name = "lblPort";
+      this.lblPort.Size = new Size(26, 13);
+      this.lblPort.TabIndex = 1;
+      this.lblPort.Text = "Port";
+      this.lblPassword.AutoSize = true;
+      this.lblPassword.Location = new Point(15, 82);
+      this.lblPassword.Name = "lblPassword";
+      this.lblPassword.Size = new Size(53, 13);
+      this.lblPassword.TabIndex = 2;
+      this.lblPassword.Text = "Password";
+      this.txtPassword.Location = new Point(72, 78);
+      this.txtPassword.Name = "txtPassword";
+      this.txtPassword.PasswordChar = '*';
+      this.txtPassword.Size = new Size(156, 20);
+      this.txtPassword.TabIndex = 3;
+      this.txtPort.Location = new Point(105, 44);
+      this.txtPort.Name = "txtPort";
+      this.txtPort.Size = new Size(61, 20);
+      this.txtPort.TabIndex = 4;
+      this.txtServer.Location = new Point(72, 42);
+      this.txtServer.Name = "txtServer";
+      this.txtServer.Size = new Size(121, 20);
+      this.txtServer.TabIndex = 2;
+      this.btnReplace.Location = new Point(185, 154);
+      this.btnReplace.Name = "btnReplace";
+      this.btnReplace.Size = new Size(75, 23);
+      this.btnReplace.TabIndex = 8;
+      this.btnReplace.Text = "Replace";
+      this.btnReplace.UseVisualStyleBackColor = true;
+      this.btnReplace.Click += new EventHandler(this.btnReplace_Click);
+      this.rbtnLocal.AutoSize = true;
+      this.rbtnLocal.Location = new Point(186, 118);
+      this.rbtnLocal.Name = "rbtnLocal";
+      this.rbtnLocal.Size = new Size(51, 17);
+      this.rbtnLocal.TabIndex = 6;
+      this.rbtnLocal.TabStop = true;
+      this.rbtnLocal.Text = "Local";
+      this.rbtnLocal.UseVisualStyleBackColor = true;
+      this.rbtnServer.AutoSize = true;
+      this.rbtnServer.Location = new Point(111, 118);
+      this.rbtnServer.Name = "rbtnServer";
+      this.rbtnServer.Size = new Size(56, 17);
+      this.rbtnServer.TabIndex = 5;
+      this.rbtnServer.TabStop = true;
+      this.rbtnServer.Text = "Server";
+      this.rbtnServer.UseVisualStyleBackColor = true;
+      this.lblUserId.AutoSize = true;
+      this.lblUserId.Location = new Point(15, 10);
+      this.lblUserId.Name = "lblUserId";
+      this.lblUserId.Size = new Size(41, 13);
+      this.lblUserId.TabIndex = 10;
+      this.lblUserId.Text = "User Id";
+      this.txtUserId.Location = new Point(72, 10);
+      this.txtUserId.Name = "txtUserId";
+      this.txtUserId.Size = new Size(84, 20);
+      this.txtUserId.TabIndex = 1;
+      this.btnDltLdb.Location = new Point(296, 154);
+      this.btnDltLdb.Name = "btnDltLdb";
+      this.btnDltLdb.Size = new Size(75, 23);
+      this.btnDltLdb.TabIndex = 11;
+      this.btnDltLdb.Text = "Delete LDB";
+      this.btnDltLdb.UseVisualStyleBackColor = true;
+      this.btnGetFiles.Location = new Point(65, 154);
+      this.btnGetFiles.Name = "btnGetFiles";
+      this.btnGetFiles.Size = new Size(75, 23);
+      this.btnGetFiles.TabIndex = 12;
+      this.btnGetFiles.Text = "Get Files";
+      this.btnGetFiles.UseVisualStyleBackColor = true;
+      this.prbProgress.Location = new Point(42, 116);
+      this.prbProgress.Name = "prbProgress";
+      this.prbProgress.Size = new Size(353, 18);
+      this.prbProgress.TabIndex = 13;
+      this.lblStatus.Location = new Point(42, 137);
+      this.lblStatus.Name = "lblStatus";
+      this.lblStatus.Size = new Size(350, 13);
+      this.lblStatus.TabIndex = 14;
+      this.lblStatus.TextAlign = ContentAlignment.MiddleCenter;
+      this.lblStatus.MouseMove += new MouseEventHandler(this.lblStatus_MouseMove);
+      this.rbFTP.AutoSize = true;
+      this.rbFTP.Location = new Point(9, 20);
+      this.rbFTP.Name = "rbFTP";
+      this.rbFTP.Size = new Size(45, 17);
+      this.rbFTP.TabIndex = 5;
+      this.rbFTP.TabStop = true;
+      this.rbFTP.Text = "FTP";
+      this.rbFTP.UseVisualStyleBackColor = true;
+      this.rbSFTP.AutoSize = true;
+      this.rbSFTP.Checked = true;
+      this.rbSFTP.Location = new Point(9, 46);
+      this.rbSFTP.Name = "rbSFTP";
+      this.rbSFTP.Size = new Size(52, 17);
+      this.rbSFTP.TabIndex = 6;
+      this.rbSFTP.TabStop = true;
+      this.rbSFTP.Text = "SFTP";
+      this.rbSFTP.UseVisualStyleBackColor = true;
+      this.rbSFTP.CheckedChanged += new EventHandler(this.rbSFTP_CheckedChanged);
+      this.gbDownloadMethod.Controls.Add((Control) this.txtPort);
+      this.gbDownloadMethod.Controls.Add((Control) this.rbSFTP);
+      this.gbDownloadMethod.Controls.Add((Control) this.lblPort);
+      this.gbDownloadMethod.Controls.Add((Control) this.rbFTP);
+      this.gbDownloadMethod.Location = new Point(250, 38);
+      this.gbDownloadMethod.Name = "gbDownloadMethod";
+      this.gbDownloadMethod.Size = new Size(175, 72);
+      this.gbDownloadMethod.TabIndex = 4;
+      this.gbDownloadMethod.TabStop = false;
+      this.gbDownloadMethod.Text = "Download Method";
+      this.frpAppType.Controls.Add((Control) this.rdoIpo);
+      this.frpAppType.Controls.Add((Control) this.rdoTws);
+      this.frpAppType.Location = new Point(250, 4);
+      this.frpAppType.Name = "frpAppType";
+      this.frpAppType.Size = new Size(124, 28);
+      this.frpAppType.TabIndex = 15;
+      this.frpAppType.TabStop = false;
+      this.rdoIpo.AutoSize = true;
+      this.rdoIpo.Location = new Point(78, 9);
+      this.rdoIpo.Name = "rdoIpo";
+      this.rdoIpo.Size = new Size(43, 17);
+      this.rdoIpo.TabIndex = 1;
+      this.rdoIpo.TabStop = true;
+      this.rdoIpo.Text = "IPO";
+      this.rdoIpo.UseVisualStyleBackColor = true;
+      this.rdoIpo.CheckedChanged += new EventHandler(this.rdoIpo_CheckedChanged);
+      this.rdoTws.AutoSize = true;
+      this.rdoTws.Location = new Point(11, 9);
+      this.rdoTws.Name = "rdoTws";
+      this.rdoTws.Size = new Size(50, 17);
+      this.rdoTws.TabIndex = 0;
+      this.rdoTws.TabStop = true;
+      this.rdoTws.Text = "TWS";
+      this.rdoTws.UseVisualStyleBackColor = true;
+      this.rdoTws.CheckedChanged += new EventHandler(this.rdoTws_CheckedChanged);
+      this.AutoScaleDimensions = new SizeF(6f, 13f);
+      this.AutoScaleMode = AutoScaleMode.Font;
+      this.BackColor = Color.AliceBlue;
+      this.ClientSize = new Size(437, 187);
+      this.Controls.Add((Control) this.frpAppType);
+      this.Controls.Add((Control) this.prbProgress);
+      this.Controls.Add((Control) this.gbDownloadMethod);
+      this.Controls.Add((Control) this.lblStatus);
+      this.Controls.Add((Control) this.btnGetFiles);
+      this.Controls.Add((Control) this.btnDltLdb);
+      this.Controls.Add((Control) this.txtUserId);
+      this.Controls.Add((Control) this.lblUserId);
+      this.Controls.Add((Control) this.btnReplace);
+      this.Controls.Add((Control) this.rbtnLocal);
+      this.Controls.Add((Control) this.rbtnServer);
+      this.Controls.Add((Control) this.txtServer);
+      this.Controls.Add((Control) this.txtPassword);
+      this.Controls.Add((Control) this.lblPassword);
+      this.Controls.Add((Control) this.lblIP);
+      this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+      this.Name = nameof (frmUtility);
+      this.ShowIcon = false;
+      this.Text = "TWS Update Utility";
+      this.FormClosing += new FormClosingEventHandler(this.frmUtility_FormClosing);
+      this.Load += new EventHandler(this.frmLogon_Load);
+      this.gbDownloadMethod.ResumeLayout(false);
+      this.gbDownloadMethod.PerformLayout();
+      this.frpAppType.ResumeLayout(false);
+      this.frpAppType.PerformLayout();
+      this.ResumeLayout(false);
+      this.PerformLayout();
+    }
+
+    [StructLayout(LayoutKind.Sequential, Pack = 4)]
+    [Serializable]
+    public struct DESSTRUCT
+    {
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+      public char[] Key1;
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+      public char[] Key2;
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+      public char[] Key3;
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+      public char[] PlainText;
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+      public char[] CipherText;
+    }
+
+    private delegate void SetTextCallBack(string text);
+
+    private delegate void EnableDisableButton(bool enableDisable);
+
+    private delegate void EnableDisableProgressBar(bool enableDisablePrb);
+  }
+}
