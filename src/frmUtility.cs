@@ -622,7 +622,7 @@ namespace TWS_Update_Utility
         {
           if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
           {
-            stream = (Stream) File.OpenWrite(pstrLocalFileName);
+            stream = (Stream) File.Create(pstrLocalFileName);
             frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
             stream.Close();
             flag = true;
@@ -633,7 +633,7 @@ namespace TWS_Update_Utility
           this.SftpSocketConnect(ftpUserId, ftpPassword, ftpServer, ftpPort);
           if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
           {
-            stream = (Stream) File.OpenWrite(pstrLocalFileName);
+            stream = (Stream) File.Create(pstrLocalFileName);
             frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
             stream.Close();
             flag = true;
