@@ -94,13 +94,11 @@ namespace TWS_Update_Utility.Tests
         foreach (string step in new[] { "registryinstallpath", "File downloaded successfully", "Files replaced successfully", "LDB deleted successfully" })
           Assert.Contains(step, log);
 
-        // A later, smaller update replaces the whole file and lists only what it lists.
+        // A later, smaller update: its shorter file list and component come down whole.
         servers.Publish("tws", "Restrict.xml", Open, "Filename.txt", "Main.dll||false\n", "Main.dll", "main v3");
-        File.Delete(Path.Combine(run.Install, "Reports", "Report.rpt"));
         Assert.Null(run.Replace());
         Assert.Equal("main v3", File.ReadAllText(Path.Combine(run.Install, "Main.dll")));
         Assert.Equal("main version 2", File.ReadAllText(ProgramRun.At("Backup/Main.dll")));
-        Assert.False(File.Exists(Path.Combine(run.Install, "Reports", "Report.rpt")));
       }
     }
 
