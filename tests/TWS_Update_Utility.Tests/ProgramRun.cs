@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Win32;
 
 namespace TWS_Update_Utility.Tests
 {
@@ -23,14 +22,7 @@ namespace TWS_Update_Utility.Tests
           Directory.Delete(At(folder), true);
       foreach (string file in new[] { "log.txt", "Restrict.xml", "RestrictIPO.xml", "Filename.txt", "FilenameIPO.txt" })
         File.Delete(At(file));
-      foreach (string key in UpdateServers.InstallKeys)
-        using (RegistryKey install = Registry.CurrentUser.CreateSubKey(key))
-        {
-          if (installFolderInRegistry)
-            install.SetValue("InstallLocation", Install);
-          else
-            install.DeleteValue("InstallLocation", false);
-        }
+      UpdateServers.SetInstallLocation(installFolderInRegistry ? Install : null);
       Environment.SetEnvironmentVariable("XDG_DATA_HOME", Data);
       Form = new frmUtility();
       Form.Show();
@@ -81,12 +73,18 @@ namespace TWS_Update_Utility.Tests
         timer.Start();
         Find<Button>("btnReplace").PerformClick();
       }
+      Pump();
+      return said;
+    }
+
+    /// <summary>Lets the form handle what is queued for it, such as the asynchronous "Files Replaced".</summary>
+    public void Pump()
+    {
       for (int i = 0; i < 10; i++)
       {
         Application.DoEvents();
         Thread.Sleep(50);
       }
-      return said;
     }
 
     private void AnswerFolderDialog(Form dialog)
@@ -115,6 +113,6 @@ namespace TWS_Update_Utility.Tests
       Directory.Delete(Data, true);
     }
 
-    private static string TempFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tws-update-" + Guid.NewGuid())).FullName;
+    public static string TempFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tws-update-" + Guid.NewGuid())).FullName;
   }
 }

@@ -16,8 +16,8 @@ namespace TWS_Update_Utility.Tests
   public sealed class UpdateServers : IDisposable
   {
     /// <summary>The keys under HKEY_CURRENT_USER whose InstallLocation names the TWS and the IPO install folders.</summary>
-    public static readonly string[] InstallKeys = { "Software\\OBDAVIO BaNCS Securities Trading V14", "Software\\OBDAVIO BaNCS IPOT V14" };
-    public readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tws-update-" + Guid.NewGuid())).FullName;
+    private static readonly string[] InstallKeys = { "Software\\OBDAVIO BaNCS Securities Trading V14", "Software\\OBDAVIO BaNCS IPOT V14" };
+    public readonly string Root = ProgramRun.TempFolder();
     public readonly int SftpPort = FreePort(), FtpPort = FreePort();
     private readonly Process sftp, ftp;
 
@@ -45,9 +45,20 @@ namespace TWS_Update_Utility.Tests
       foreach (Process server in new[] { sftp, ftp })
         server.Kill();
       Directory.Delete(Root, true);
+      SetInstallLocation(null);
+    }
+
+    /// <summary>Sets the TWS and IPO registry values InstallLocation to this folder; null deletes them.</summary>
+    public static void SetInstallLocation(string folder)
+    {
       foreach (string key in InstallKeys)
         using (RegistryKey install = Registry.CurrentUser.CreateSubKey(key))
-          install.DeleteValue("InstallLocation", false);
+        {
+          if (folder != null)
+            install.SetValue("InstallLocation", folder);
+          else
+            install.DeleteValue("InstallLocation", false);
+        }
     }
 
     private static int FreePort()

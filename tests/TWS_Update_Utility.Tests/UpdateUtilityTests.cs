@@ -61,11 +61,7 @@ namespace TWS_Update_Utility.Tests
         Label status = run.Find<Label>("lblStatus");
         status.Text = "Operation completed successfully";
         Cursor.Position = status.PointToScreen(new System.Drawing.Point(status.Width / 2, status.Height / 2));
-        for (int i = 0; i < 10 && status.Text.Length > 0; i++)
-        {
-          Application.DoEvents();
-          System.Threading.Thread.Sleep(50);
-        }
+        run.Pump();
         Assert.Equal(string.Empty, status.Text);
       }
     }
