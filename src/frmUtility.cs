@@ -201,8 +201,8 @@ namespace TWS_Update_Utility
       }
       finally
       {
-        streamReader.Close();
-        fileStream.Close();
+        streamReader?.Close();
+        fileStream?.Close();
       }
     }
 
@@ -390,8 +390,8 @@ namespace TWS_Update_Utility
       }
       finally
       {
-        streamReader.Close();
-        fileStream.Close();
+        streamReader?.Close();
+        fileStream?.Close();
         this.DisconnectFromServer();
       }
     }
@@ -647,7 +647,7 @@ namespace TWS_Update_Utility
       }
       finally
       {
-        stream.Close();
+        stream?.Close();
       }
       return flag;
     }
