@@ -214,7 +214,7 @@ namespace TWS_Update_Utility
       bool flag = false;
       try
       {
-        this.ReadRestrictConfigSetting(frmUtility.RestrictXmlfilename);
+        this.ReadRestrictConfigSetting(frmUtility.AppStartupPath + "\\" + frmUtility.RestrictXmlfilename);
         DateTime dateTime2 = DateTime.Parse(this.RestrictList[0]);
         DateTime dateTime3 = DateTime.Parse(this.RestrictList[1]);
         if (this.RestrictList.Contains(dayOfWeek))

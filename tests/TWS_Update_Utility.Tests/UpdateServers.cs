@@ -23,8 +23,6 @@ namespace TWS_Update_Utility.Tests
 
     public UpdateServers()
     {
-      // isRestricted reads the downloaded restriction file from the working folder: the program starts in its own.
-      Environment.CurrentDirectory = Application.StartupPath;
       string stubs = Path.GetFullPath(Path.Combine(Application.StartupPath, "../../../../../stubs"));
       sftp = Server(Path.Combine(stubs, "sftp_server.py") + " " + SftpPort + " \"" + Root + "\"", SftpPort);
       ftp = Server("-m pyftpdlib -i 127.0.0.1 -p " + FtpPort + " -u update -P Upd8Pass -d \"" + Root + "\"", FtpPort);
