@@ -564,6 +564,7 @@ namespace TWS_Update_Utility
           if (this.webclient != null)
           {
             this.webclient.Dispose();
+            this.webclient = (WebClient) null;
             flag = false;
           }
         }
