@@ -339,6 +339,7 @@ namespace TWS_Update_Utility
         streamReader = new StreamReader((Stream) fileStream);
         this.TotalNumberOfFiles(streamReader);
         streamReader.BaseStream.Seek(0L, SeekOrigin.Begin);
+        streamReader = new StreamReader((Stream) fileStream);
         while (!streamReader.EndOfStream)
         {
           string[] strArray = streamReader.ReadLine().Split('|');
