@@ -6,6 +6,6 @@ namespace TWS_Update_Utility
   internal static class Program
   {
     [STAThread]
-    private static void Main() => Application.Run((Form) new frmUtility());
+    private static void Main() => Application.Run(new frmUtility());
   }
 }

@@ -22,8 +22,8 @@ namespace TWS_Update_Utility
     public const short gshtDES_TEXT_LEN = 16;
     public const short gshtDIR_REV_OBFUSCATE = 1;
     private int ftpPort;
-    private WebClient webclient = (WebClient) null;
-    private static SftpClient mobjRencii = (SftpClient) null;
+    private WebClient webclient = null;
+    private static SftpClient mobjRencii = null;
     private string ftpUserId = string.Empty;
     private string ftpPassword = string.Empty;
     private string ftpServer = string.Empty;
@@ -36,16 +36,16 @@ namespace TWS_Update_Utility
     private string RemotePath = string.Empty;
     private string LDBDirectory = string.Empty;
     private string installationPath = string.Empty;
-    private object registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS Securities Trading V14", "InstallLocation", (object) string.Empty);
+    private object registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS Securities Trading V14", "InstallLocation", string.Empty);
     private string FirstDefaultLocalinstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
     private string SecondDefaultLocalInstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
     private FolderBrowserDialog fbd = new FolderBrowserDialog();
     private static string Xmlfilename = "LoginParameters.xml";
     private static string RestrictXmlfilename = "Restrict.xml";
-    private static string AppStartupPath = Convert.ToString(Application.StartupPath).Trim();
-    private string XmlPathWithName = Convert.ToString(Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
+    private static string AppStartupPath = Application.StartupPath.Trim();
+    private string XmlPathWithName = (Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
     private static string filename = "Filename.txt";
-    private string FileNameTXTPath = Convert.ToString(Application.StartupPath + "\\" + frmUtility.filename).Trim();
+    private string FileNameTXTPath = (Application.StartupPath + "\\" + frmUtility.filename).Trim();
     private List<string> RestrictList = new List<string>();
     private string ComponentsPath = frmUtility.AppStartupPath + "\\Downloaded Components";
     private float NumOfLines;
@@ -100,8 +100,8 @@ namespace TWS_Update_Utility
       string str1 = this.installationPath;
       string str2 = string.Empty;
       string str3 = "true";
-      FileStream fileStream = (FileStream) null;
-      StreamReader streamReader = (StreamReader) null;
+      FileStream fileStream = null;
+      StreamReader streamReader = null;
       string str4 = frmUtility.AppStartupPath + "\\Backup";
       this.lblStatus.Text = "Replacing Files...";
       try
@@ -111,7 +111,7 @@ namespace TWS_Update_Utility
         if (!Directory.Exists(str4))
           Directory.CreateDirectory(str4);
         fileStream = new FileStream(this.FileNameTXTPath, FileMode.Open);
-        streamReader = new StreamReader((Stream) fileStream);
+        streamReader = new StreamReader(fileStream);
         while (!streamReader.EndOfStream)
         {
           this.lblStatus.Text = "Replacing Files...";
@@ -181,7 +181,7 @@ namespace TWS_Update_Utility
         }
         streamReader.Close();
         fileStream.Close();
-        this.writeFileNameEvent.BeginInvoke("Files Replaced", (AsyncCallback) null, (object) null);
+        this.writeFileNameEvent.BeginInvoke("Files Replaced", null, null);
         this.isFileReplaced = true;
         if (!Directory.Exists(this.LDBDirectory))
         {
@@ -221,7 +221,7 @@ namespace TWS_Update_Utility
         {
           if (dateTime1.TimeOfDay > dateTime2.TimeOfDay && dateTime1.TimeOfDay < dateTime3.TimeOfDay)
           {
-            int num = (int) MessageBox.Show("FTP not allowed at current time", "Error");
+            MessageBox.Show("FTP not allowed at current time", "Error");
             flag = true;
           }
           return flag;
@@ -279,9 +279,7 @@ namespace TWS_Update_Utility
       string str1 = string.Empty;
       string str2 = string.Empty;
       this.ftpUserId = this.txtUserId.Text;
-      byte[] numArray = this.HexToBin(this.txtPassword.Text);
-      string str3 = Encoding.Default.GetString(numArray);
-      this.ftpPassword = this.vbRf(str3);
+      this.ftpPassword = this.vbRf(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
       this.ftpServer = this.txtServer.Text;
       bool flag = true;
       try
@@ -293,7 +291,7 @@ namespace TWS_Update_Utility
           str1 = "Download for " + frmUtility.RestrictXmlfilename + " failed";
           str2 = "Error";
           this.LogInformation(frmUtility.RestrictXmlfilename, str1);
-          int num = (int) MessageBox.Show(str1, str2);
+          MessageBox.Show(str1, str2);
           flag = false;
           this.btnReplace.Enabled = true;
           this.frpAppType.Enabled = true;
@@ -312,15 +310,13 @@ namespace TWS_Update_Utility
     {
       this.isFileDownloaded = false;
       this.ftpUserId = this.txtUserId.Text;
-      byte[] numArray = this.HexToBin(this.txtPassword.Text);
-      string str1 = Encoding.Default.GetString(numArray);
-      this.ftpPassword = this.vbRf(str1);
+      this.ftpPassword = this.vbRf(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
       this.ftpServer = this.txtServer.Text;
       string empty1 = string.Empty;
       string empty2 = string.Empty;
       string empty3 = string.Empty;
-      FileStream fileStream = (FileStream) null;
-      StreamReader streamReader = (StreamReader) null;
+      FileStream fileStream = null;
+      StreamReader streamReader = null;
       this.lblStatus.Text = "Downloading files...";
       try
       {
@@ -336,10 +332,10 @@ namespace TWS_Update_Utility
           this.LogInformation("Exception Occured", ex.ToString());
         }
         fileStream = new FileStream(this.FileNameTXTPath, FileMode.Open);
-        streamReader = new StreamReader((Stream) fileStream);
+        streamReader = new StreamReader(fileStream);
         this.TotalNumberOfFiles(streamReader);
         streamReader.BaseStream.Seek(0L, SeekOrigin.Begin);
-        streamReader = new StreamReader((Stream) fileStream);
+        streamReader = new StreamReader(fileStream);
         while (!streamReader.EndOfStream)
         {
           string[] strArray = streamReader.ReadLine().Split('|');
@@ -364,7 +360,7 @@ namespace TWS_Update_Utility
               empty2 = "Download for " + empty1 + " failed";
               empty3 = "Error";
               this.LogInformation(empty1, empty2);
-              int num = (int) MessageBox.Show(empty2, empty3);
+              MessageBox.Show(empty2, empty3);
               this.isFileDownloaded = false;
               streamReader.Close();
               fileStream.Close();
@@ -513,8 +509,8 @@ namespace TWS_Update_Utility
         if (this.webclient == null)
         {
           this.webclient = new WebClient();
-          this.webclient.Credentials = (ICredentials) new NetworkCredential(ftpUserid, ftpPassword);
-          this.webclient.Proxy = (IWebProxy) null;
+          this.webclient.Credentials = new NetworkCredential(ftpUserid, ftpPassword);
+          this.webclient.Proxy = null;
           flag = true;
         }
         else if (this.webclient != null)
@@ -565,7 +561,7 @@ namespace TWS_Update_Utility
           if (this.webclient != null)
           {
             this.webclient.Dispose();
-            this.webclient = (WebClient) null;
+            this.webclient = null;
             flag = false;
           }
         }
@@ -617,14 +613,14 @@ namespace TWS_Update_Utility
       string pstrFileName)
     {
       bool flag = false;
-      Stream stream = (Stream) null;
+      Stream stream = null;
       try
       {
         if (frmUtility.mobjRencii != null && frmUtility.mobjRencii.IsConnected)
         {
           if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
           {
-            stream = (Stream) File.Create(pstrLocalFileName);
+            stream = File.Create(pstrLocalFileName);
             frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
             stream.Close();
             flag = true;
@@ -635,7 +631,7 @@ namespace TWS_Update_Utility
           this.SftpSocketConnect(ftpUserId, ftpPassword, ftpServer, ftpPort);
           if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
           {
-            stream = (Stream) File.Create(pstrLocalFileName);
+            stream = File.Create(pstrLocalFileName);
             frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
             stream.Close();
             flag = true;
@@ -658,12 +654,12 @@ namespace TWS_Update_Utility
     {
       string lstrPlainText = null;
       frmUtility.DESSTRUCT DES;
-      DES.Key1 = (char[]) null;
-      DES.Key2 = (char[]) null;
-      DES.Key3 = (char[]) null;
-      DES.PlainText = (char[]) null;
-      DES.CipherText = (char[]) null;
-      byte[] numArray = (byte[]) null;
+      DES.Key1 = null;
+      DES.Key2 = null;
+      DES.Key3 = null;
+      DES.PlainText = null;
+      DES.CipherText = null;
+      byte[] numArray = null;
       try
       {
         if (!string.IsNullOrEmpty(lstrCipherText.Trim()))
@@ -682,7 +678,7 @@ namespace TWS_Update_Utility
       }
       finally
       {
-        numArray = (byte[]) null;
+        numArray = null;
       }
       return lstrPlainText;
     }
@@ -691,11 +687,7 @@ namespace TWS_Update_Utility
     {
       try
       {
-        string[] strArray = new string(pchrValue).Trim(new char[2]
-        {
-          char.MinValue,
-          ' '
-        }).Split(char.MinValue);
+        string[] strArray = new string(pchrValue).Trim(char.MinValue, ' ').Split(char.MinValue);
         return strArray.Length != 0 ? strArray[0] : string.Empty;
       }
       catch (Exception ex)
@@ -707,14 +699,13 @@ namespace TWS_Update_Utility
 
     private byte[] HexToBin(string lstrStrg)
     {
-      byte[] numArray1 = new byte[Convert.ToInt32(lstrStrg.Length / 2)];
+      byte[] numArray1 = new byte[lstrStrg.Length / 2];
       int index = 0;
       try
       {
         for (int startIndex = 0; startIndex <= lstrStrg.Length - 1; startIndex += 2)
         {
-          int num = Convert.ToInt32(lstrStrg.Substring(startIndex, 2), 16);
-          numArray1[index] = Convert.ToByte(num);
+          numArray1[index] = Convert.ToByte(Convert.ToInt32(lstrStrg.Substring(startIndex, 2), 16));
           ++index;
         }
         return numArray1;
@@ -722,8 +713,7 @@ namespace TWS_Update_Utility
       catch (Exception ex)
       {
         this.LogInformation("Exception Occured", ex.ToString());
-        byte[] numArray2 = (byte[]) null;
-        return numArray2;
+        return null;
       }
     }
 
@@ -752,15 +742,13 @@ namespace TWS_Update_Utility
 
     private void LogInformation(string ftpfilename, string printmessage)
     {
-      TextWriter textWriter = (TextWriter) File.AppendText(frmUtility.AppStartupPath + "\\log.txt");
+      TextWriter textWriter = File.AppendText(frmUtility.AppStartupPath + "\\log.txt");
       try
       {
-        string str1 = ftpfilename;
-        string str2 = printmessage;
         textWriter.WriteLine("=============================================================================================================");
         textWriter.WriteLine("Request time: " + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
-        textWriter.WriteLine("Filename: " + str1);
-        textWriter.WriteLine("Message: " + str2);
+        textWriter.WriteLine("Filename: " + ftpfilename);
+        textWriter.WriteLine("Message: " + printmessage);
       }
       catch (Exception ex)
       {
@@ -784,7 +772,7 @@ namespace TWS_Update_Utility
           str1 = "Download for " + frmUtility.filename + " failed";
           str2 = "Error";
           this.LogInformation(frmUtility.filename, str1);
-          int num = (int) MessageBox.Show(str1, str2);
+          MessageBox.Show(str1, str2);
           flag = false;
           this.btnReplace.Enabled = true;
           this.frpAppType.Enabled = true;
@@ -804,7 +792,7 @@ namespace TWS_Update_Utility
       try
       {
         if (this.InvokeRequired)
-          this.Invoke((Delegate) new frmUtility.SetTextCallBack(this.writeFileName), (object) text);
+          this.Invoke(new frmUtility.SetTextCallBack(this.writeFileName), text);
         else
           this.lblStatus.Text = text;
       }
@@ -819,7 +807,7 @@ namespace TWS_Update_Utility
       try
       {
         if (this.InvokeRequired)
-          this.Invoke((Delegate) new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar), (object) enableDisablePrb);
+          this.Invoke(new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar), enableDisablePrb);
         else
           this.prbProgress.Visible = enableDisablePrb;
       }
@@ -834,7 +822,7 @@ namespace TWS_Update_Utility
       try
       {
         if (this.InvokeRequired)
-          this.Invoke((Delegate) new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm), (object) enableDisable);
+          this.Invoke(new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm), enableDisable);
         else
           this.btnReplace.Enabled = enableDisable;
       }
@@ -906,7 +894,7 @@ namespace TWS_Update_Utility
       try
       {
         if (string.IsNullOrEmpty(this.LDBDirectory))
-          this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString() + "\\" + this.LDBpath + this.version_no;
+          this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + this.LDBpath + this.version_no;
         this.Subscribe();
       }
       catch (Exception ex)
@@ -953,7 +941,7 @@ namespace TWS_Update_Utility
     {
       try
       {
-        this.txtPort.Enabled = !this.rbSFTP.Checked ? false : true;
+        this.txtPort.Enabled = this.rbSFTP.Checked;
       }
       catch (Exception ex)
       {
@@ -968,20 +956,20 @@ namespace TWS_Update_Utility
         if (!this.rdoIpo.Checked)
           return;
         this.rdoTws.Checked = false;
-        this.registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS IPOT V14", "InstallLocation", (object) string.Empty);
+        this.registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS IPOT V14", "InstallLocation", string.Empty);
         this.FirstDefaultLocalinstallpath = "C:\\Program Files\\OBDAVIO BaNCS IPO Trading V1.3\\OBDAVIO BaNCS IPO Trading-INDIA (IPOT Workstation)";
         this.SecondDefaultLocalInstallpath = "C:\\Program Files (x86)\\OBDAVIO BaNCS IPO Trading V1.3\\OBDAVIO BaNCS IPO Trading-INDIA (IPOT Workstation)";
         frmUtility.Xmlfilename = "LoginParametersIPO.xml";
         frmUtility.RestrictXmlfilename = "RestrictIPO.xml";
-        this.XmlPathWithName = Convert.ToString(Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
+        this.XmlPathWithName = (Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
         frmUtility.filename = "FilenameIPO.txt";
-        this.FileNameTXTPath = Convert.ToString(Application.StartupPath + "\\" + frmUtility.filename).Trim();
+        this.FileNameTXTPath = (Application.StartupPath + "\\" + frmUtility.filename).Trim();
         this.ReadConfigSetting(this.XmlPathWithName);
         this.txtUserId.Text = this.User_Id;
         this.txtServer.Text = this.Server;
         this.txtPassword.Text = this.Password;
         this.txtPort.Text = this.Port;
-        this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString() + "\\" + this.LDBpath + this.version_no;
+        this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + this.LDBpath + this.version_no;
       }
       catch (Exception ex)
       {
@@ -996,20 +984,20 @@ namespace TWS_Update_Utility
         if (!this.rdoTws.Checked)
           return;
         this.rdoIpo.Checked = false;
-        this.registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS Securities Trading V14", "InstallLocation", (object) string.Empty);
+        this.registryinstallpath = Registry.GetValue("HKEY_CURRENT_USER\\Software\\OBDAVIO BaNCS Securities Trading V14", "InstallLocation", string.Empty);
         this.FirstDefaultLocalinstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
         this.SecondDefaultLocalInstallpath = "C:\\Program Files (x86)\\Sellanex Consultancy Services\\OBDAVIO BaNCS Securities Trading";
         frmUtility.Xmlfilename = "LoginParameters.xml";
         frmUtility.RestrictXmlfilename = "Restrict.xml";
-        this.XmlPathWithName = Convert.ToString(Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
+        this.XmlPathWithName = (Application.StartupPath + "\\" + frmUtility.Xmlfilename).Trim();
         frmUtility.filename = "Filename.txt";
-        this.FileNameTXTPath = Convert.ToString(Application.StartupPath + "\\" + frmUtility.filename).Trim();
+        this.FileNameTXTPath = (Application.StartupPath + "\\" + frmUtility.filename).Trim();
         this.ReadConfigSetting(this.XmlPathWithName);
         this.txtUserId.Text = this.User_Id;
         this.txtServer.Text = this.Server;
         this.txtPassword.Text = this.Password;
         this.txtPort.Text = this.Port;
-        this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString() + "\\" + this.LDBpath + this.version_no;
+        this.LDBDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + this.LDBpath + this.version_no;
       }
       catch (Exception ex)
       {
@@ -1052,7 +1040,7 @@ namespace TWS_Update_Utility
       this.frpAppType.SuspendLayout();
       this.SuspendLayout();
       this.lblIP.AutoSize = true;
-      this.lblIP.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte) 0);
+      this.lblIP.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
       this.lblIP.Location = new Point(15, 46);
       this.lblIP.Name = "lblIP";
       this.lblIP.Size = new Size(38, 13);
@@ -1156,18 +1144,18 @@ namespace TWS_Update_Utility
       this.rbSFTP.Text = "SFTP";
       this.rbSFTP.UseVisualStyleBackColor = true;
       this.rbSFTP.CheckedChanged += new EventHandler(this.rbSFTP_CheckedChanged);
-      this.gbDownloadMethod.Controls.Add((Control) this.txtPort);
-      this.gbDownloadMethod.Controls.Add((Control) this.rbSFTP);
-      this.gbDownloadMethod.Controls.Add((Control) this.lblPort);
-      this.gbDownloadMethod.Controls.Add((Control) this.rbFTP);
+      this.gbDownloadMethod.Controls.Add(this.txtPort);
+      this.gbDownloadMethod.Controls.Add(this.rbSFTP);
+      this.gbDownloadMethod.Controls.Add(this.lblPort);
+      this.gbDownloadMethod.Controls.Add(this.rbFTP);
       this.gbDownloadMethod.Location = new Point(250, 38);
       this.gbDownloadMethod.Name = "gbDownloadMethod";
       this.gbDownloadMethod.Size = new Size(175, 72);
       this.gbDownloadMethod.TabIndex = 4;
       this.gbDownloadMethod.TabStop = false;
       this.gbDownloadMethod.Text = "Download Method";
-      this.frpAppType.Controls.Add((Control) this.rdoIpo);
-      this.frpAppType.Controls.Add((Control) this.rdoTws);
+      this.frpAppType.Controls.Add(this.rdoIpo);
+      this.frpAppType.Controls.Add(this.rdoTws);
       this.frpAppType.Location = new Point(250, 4);
       this.frpAppType.Name = "frpAppType";
       this.frpAppType.Size = new Size(124, 28);
@@ -1195,21 +1183,21 @@ namespace TWS_Update_Utility
       this.AutoScaleMode = AutoScaleMode.Font;
       this.BackColor = Color.AliceBlue;
       this.ClientSize = new Size(437, 187);
-      this.Controls.Add((Control) this.frpAppType);
-      this.Controls.Add((Control) this.prbProgress);
-      this.Controls.Add((Control) this.gbDownloadMethod);
-      this.Controls.Add((Control) this.lblStatus);
-      this.Controls.Add((Control) this.btnGetFiles);
-      this.Controls.Add((Control) this.btnDltLdb);
-      this.Controls.Add((Control) this.txtUserId);
-      this.Controls.Add((Control) this.lblUserId);
-      this.Controls.Add((Control) this.btnReplace);
-      this.Controls.Add((Control) this.rbtnLocal);
-      this.Controls.Add((Control) this.rbtnServer);
-      this.Controls.Add((Control) this.txtServer);
-      this.Controls.Add((Control) this.txtPassword);
-      this.Controls.Add((Control) this.lblPassword);
-      this.Controls.Add((Control) this.lblIP);
+      this.Controls.Add(this.frpAppType);
+      this.Controls.Add(this.prbProgress);
+      this.Controls.Add(this.gbDownloadMethod);
+      this.Controls.Add(this.lblStatus);
+      this.Controls.Add(this.btnGetFiles);
+      this.Controls.Add(this.btnDltLdb);
+      this.Controls.Add(this.txtUserId);
+      this.Controls.Add(this.lblUserId);
+      this.Controls.Add(this.btnReplace);
+      this.Controls.Add(this.rbtnLocal);
+      this.Controls.Add(this.rbtnServer);
+      this.Controls.Add(this.txtServer);
+      this.Controls.Add(this.txtPassword);
+      this.Controls.Add(this.lblPassword);
+      this.Controls.Add(this.lblIP);
       this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
       this.Name = nameof (frmUtility);
       this.ShowIcon = false;
