@@ -17,7 +17,7 @@ namespace TWS_Update_Utility
   {
     public const int DES_KEY_LEN = 8;
     public const int DES_TEXT_LEN = 16;
-    public const string gstrCyrptoMatrix = "CryptoMatrix.dll";
+    public const string gstrCryptoMatrix = "CryptoMatrix.dll";
     public const string gstrKey1 = "XXXXXXXX";
     public const short gshtDES_TEXT_LEN = 16;
     public const short gshtDIR_REV_OBFUSCATE = 1;
@@ -84,10 +84,10 @@ namespace TWS_Update_Utility
 
     public frmUtility() => this.InitializeComponent();
 
-    [DllImport("CryptoMatrix.dll", EntryPoint = "f")]
+    [DllImport(frmUtility.gstrCryptoMatrix, EntryPoint = "f")]
     public static extern int f(ref frmUtility.DESSTRUCT DES, ref byte pString, int Direction);
 
-    [DllImport("CryptoMatrix.dll", EntryPoint = "DES3_Decrypt")]
+    [DllImport(frmUtility.gstrCryptoMatrix, EntryPoint = "DES3_Decrypt")]
     public static extern int DES3_Decrypt(ref frmUtility.DESSTRUCT DES);
 
     private bool ReplaceFiles()
@@ -665,8 +665,8 @@ namespace TWS_Update_Utility
         if (!string.IsNullOrEmpty(lstrCipherText.Trim()))
         {
           numArray = Encoding.Default.GetBytes(lstrCipherText);
-          frmUtility.f(ref DES, ref numArray[0], 1);
-          DES.PlainText = this.getString(DES.PlainText).PadRight(16).ToCharArray();
+          frmUtility.f(ref DES, ref numArray[0], frmUtility.gshtDIR_REV_OBFUSCATE);
+          DES.PlainText = this.getString(DES.PlainText).PadRight(frmUtility.DES_TEXT_LEN).ToCharArray();
           DES.Key1 = frmUtility.gstrKey1.ToCharArray();
           frmUtility.DES3_Decrypt(ref DES);
           lstrPlainText = this.getString(DES.PlainText).Trim();
@@ -1216,15 +1216,15 @@ namespace TWS_Update_Utility
     [Serializable]
     public struct DESSTRUCT
     {
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = frmUtility.DES_KEY_LEN)]
       public char[] Key1;
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = frmUtility.DES_KEY_LEN)]
       public char[] Key2;
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = frmUtility.DES_KEY_LEN)]
       public char[] Key3;
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = frmUtility.DES_TEXT_LEN)]
       public char[] PlainText;
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = frmUtility.DES_TEXT_LEN)]
       public char[] CipherText;
     }
 
