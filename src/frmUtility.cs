@@ -92,91 +92,91 @@ namespace TWS_Update_Utility
 
     private bool ReplaceFiles()
     {
-      string empty1 = string.Empty;
-      string path1 = string.Empty;
-      string path2 = string.Empty;
-      string path4 = string.Empty;
-      string empty2 = string.Empty;
-      string str1 = this.installationPath;
-      string str2 = string.Empty;
-      string str3 = "true";
+      string fileName = string.Empty;
+      string destinationFolder = string.Empty;
+      string destinationFile = string.Empty;
+      string downloadedFile = string.Empty;
+      string subFolder = string.Empty;
+      string defaultInstallPath = this.installationPath;
+      string customFolder = string.Empty;
+      string useCustomFolder = "true";
       FileStream fileStream = null;
       StreamReader streamReader = null;
-      string str4 = frmUtility.AppStartupPath + "\\Backup";
+      string backupPath = frmUtility.AppStartupPath + "\\Backup";
       this.lblStatus.Text = "Replacing Files...";
       try
       {
         if (this.isFileReplaced)
           this.isFileReplaced = false;
-        if (!Directory.Exists(str4))
-          Directory.CreateDirectory(str4);
+        if (!Directory.Exists(backupPath))
+          Directory.CreateDirectory(backupPath);
         fileStream = new FileStream(this.FileNameTXTPath, FileMode.Open);
         streamReader = new StreamReader(fileStream);
         while (!streamReader.EndOfStream)
         {
           this.lblStatus.Text = "Replacing Files...";
-          string[] strArray = streamReader.ReadLine().Split('|');
-          if (strArray.Length != 0)
+          string[] fields = streamReader.ReadLine().Split('|');
+          if (fields.Length != 0)
           {
-            empty1 = strArray[0].Trim();
+            fileName = fields[0].Trim();
           }
           else
           {
             this.lblStatus.Text = "FileName incorrect.";
             continue;
           }
-          if (strArray.Length > 1)
+          if (fields.Length > 1)
           {
-            empty2 = strArray[1].Trim();
-            if (string.IsNullOrEmpty(empty2))
-              this.LogInformation(empty1, "Copying to default path: " + this.installationPath);
+            subFolder = fields[1].Trim();
+            if (string.IsNullOrEmpty(subFolder))
+              this.LogInformation(fileName, "Copying to default path: " + this.installationPath);
             else
-              this.LogInformation(empty1, "Copying to specified path: " + empty2);
+              this.LogInformation(fileName, "Copying to specified path: " + subFolder);
           }
           else
           {
             this.lblStatus.Text = "FilePath incorrect.";
             continue;
           }
-          if (strArray.Length > 2)
+          if (fields.Length > 2)
           {
-            str3 = strArray[2].Trim();
-            this.LogInformation(empty1, "Value of using InstallPath: " + str3);
+            useCustomFolder = fields[2].Trim();
+            this.LogInformation(fileName, "Value of using InstallPath: " + useCustomFolder);
           }
-          if ("true".Equals(empty1.Trim().ToLower()))
+          if ("true".Equals(fileName.Trim().ToLower()))
           {
-            str2 = empty2;
-            if (!Directory.Exists(str2))
-              Directory.CreateDirectory(str2);
+            customFolder = subFolder;
+            if (!Directory.Exists(customFolder))
+              Directory.CreateDirectory(customFolder);
           }
-          else if ("false".Equals(empty1.Trim().ToLower()))
+          else if ("false".Equals(fileName.Trim().ToLower()))
           {
-            this.installationPath = str1;
+            this.installationPath = defaultInstallPath;
           }
           else
           {
-            if ("false".Equals(str3.Trim().ToLower()))
-              this.installationPath = str1;
-            else if ("true".Equals(str3.Trim().ToLower()))
-              this.installationPath = str2;
-            path1 = this.installationPath;
-            str4 = frmUtility.AppStartupPath + "\\Backup";
-            if (!string.IsNullOrEmpty(empty2))
+            if ("false".Equals(useCustomFolder.Trim().ToLower()))
+              this.installationPath = defaultInstallPath;
+            else if ("true".Equals(useCustomFolder.Trim().ToLower()))
+              this.installationPath = customFolder;
+            destinationFolder = this.installationPath;
+            backupPath = frmUtility.AppStartupPath + "\\Backup";
+            if (!string.IsNullOrEmpty(subFolder))
             {
-              path1 += empty2;
-              str4 += empty2;
+              destinationFolder += subFolder;
+              backupPath += subFolder;
             }
-            if (!Directory.Exists(path1))
-              Directory.CreateDirectory(path1);
-            if (!Directory.Exists(str4))
-              Directory.CreateDirectory(str4);
-            path2 = Path.Combine(path1, empty1);
-            string path3 = Path.Combine(str4, empty1);
-            if (File.Exists(path2))
-              File.Copy(path2, path3, true);
-            path4 = Path.Combine(this.ComponentsPath, empty1);
-            if (File.Exists(path4))
-              File.Copy(path4, path2, true);
+            if (!Directory.Exists(destinationFolder))
+              Directory.CreateDirectory(destinationFolder);
+            if (!Directory.Exists(backupPath))
+              Directory.CreateDirectory(backupPath);
+            destinationFile = Path.Combine(destinationFolder, fileName);
+            string backupFile = Path.Combine(backupPath, fileName);
+            if (File.Exists(destinationFile))
+              File.Copy(destinationFile, backupFile, true);
+            downloadedFile = Path.Combine(this.ComponentsPath, fileName);
+            if (File.Exists(downloadedFile))
+              File.Copy(downloadedFile, destinationFile, true);
           }
         }
         streamReader.Close();
@@ -210,16 +210,16 @@ namespace TWS_Update_Utility
     {
       DateTime now = DateTime.Now;
       string dayOfWeek = now.DayOfWeek.ToString();
-      DateTime dateTime1 = DateTime.Parse(DateTime.Now.ToString("HH:mm"));
+      DateTime currentTime = DateTime.Parse(DateTime.Now.ToString("HH:mm"));
       bool flag = false;
       try
       {
         this.ReadRestrictConfigSetting(frmUtility.AppStartupPath + "\\" + frmUtility.RestrictXmlfilename);
-        DateTime dateTime2 = DateTime.Parse(this.RestrictList[0]);
-        DateTime dateTime3 = DateTime.Parse(this.RestrictList[1]);
+        DateTime startTime = DateTime.Parse(this.RestrictList[0]);
+        DateTime endTime = DateTime.Parse(this.RestrictList[1]);
         if (this.RestrictList.Contains(dayOfWeek))
         {
-          if (dateTime1.TimeOfDay > dateTime2.TimeOfDay && dateTime1.TimeOfDay < dateTime3.TimeOfDay)
+          if (currentTime.TimeOfDay > startTime.TimeOfDay && currentTime.TimeOfDay < endTime.TimeOfDay)
           {
             MessageBox.Show("FTP not allowed at current time", "Error");
             flag = true;
@@ -243,29 +243,29 @@ namespace TWS_Update_Utility
         XmlDocument doc = new XmlDocument();
         doc.Load(restrictXmlfilename);
         this.RestrictList.Clear();
-        foreach (XmlNode selectNode in doc.DocumentElement.SelectNodes("/RestrictionParameters"))
+        foreach (XmlNode node in doc.DocumentElement.SelectNodes("/RestrictionParameters"))
         {
-          string innerText1 = selectNode.SelectSingleNode("StartTime").InnerText;
-          if (!this.RestrictList.Contains(innerText1))
-            this.RestrictList.Add(innerText1);
-          string innerText2 = selectNode.SelectSingleNode("EndTime").InnerText;
-          if (!this.RestrictList.Contains(innerText2))
-            this.RestrictList.Add(innerText2);
-          string innerText3 = selectNode.SelectSingleNode("monday").InnerText;
-          if (!this.RestrictList.Contains(innerText3))
-            this.RestrictList.Add(innerText3);
-          string innerText4 = selectNode.SelectSingleNode("tuesday").InnerText;
-          if (!this.RestrictList.Contains(innerText4))
-            this.RestrictList.Add(innerText4);
-          string innerText5 = selectNode.SelectSingleNode("wednesday").InnerText;
-          if (!this.RestrictList.Contains(innerText5))
-            this.RestrictList.Add(innerText5);
-          string innerText6 = selectNode.SelectSingleNode("thursday").InnerText;
-          if (!this.RestrictList.Contains(innerText6))
-            this.RestrictList.Add(innerText6);
-          string innerText7 = selectNode.SelectSingleNode("friday").InnerText;
-          if (!this.RestrictList.Contains(innerText7))
-            this.RestrictList.Add(innerText7);
+          string startTime = node.SelectSingleNode("StartTime").InnerText;
+          if (!this.RestrictList.Contains(startTime))
+            this.RestrictList.Add(startTime);
+          string endTime = node.SelectSingleNode("EndTime").InnerText;
+          if (!this.RestrictList.Contains(endTime))
+            this.RestrictList.Add(endTime);
+          string monday = node.SelectSingleNode("monday").InnerText;
+          if (!this.RestrictList.Contains(monday))
+            this.RestrictList.Add(monday);
+          string tuesday = node.SelectSingleNode("tuesday").InnerText;
+          if (!this.RestrictList.Contains(tuesday))
+            this.RestrictList.Add(tuesday);
+          string wednesday = node.SelectSingleNode("wednesday").InnerText;
+          if (!this.RestrictList.Contains(wednesday))
+            this.RestrictList.Add(wednesday);
+          string thursday = node.SelectSingleNode("thursday").InnerText;
+          if (!this.RestrictList.Contains(thursday))
+            this.RestrictList.Add(thursday);
+          string friday = node.SelectSingleNode("friday").InnerText;
+          if (!this.RestrictList.Contains(friday))
+            this.RestrictList.Add(friday);
         }
       }
       catch (Exception ex)
@@ -276,8 +276,8 @@ namespace TWS_Update_Utility
 
     private bool DownloadRestrictFile()
     {
-      string str1 = string.Empty;
-      string str2 = string.Empty;
+      string message = string.Empty;
+      string caption = string.Empty;
       this.ftpUserId = this.txtUserId.Text;
       this.ftpPassword = this.vbRf(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
       this.ftpServer = this.txtServer.Text;
@@ -288,10 +288,10 @@ namespace TWS_Update_Utility
           this.ftpPort = Convert.ToInt32(this.txtPort.Text.Trim());
         if (!this.DownloadFile(frmUtility.RestrictXmlfilename, ref frmUtility.AppStartupPath))
         {
-          str1 = "Download for " + frmUtility.RestrictXmlfilename + " failed";
-          str2 = "Error";
-          this.LogInformation(frmUtility.RestrictXmlfilename, str1);
-          MessageBox.Show(str1, str2);
+          message = "Download for " + frmUtility.RestrictXmlfilename + " failed";
+          caption = "Error";
+          this.LogInformation(frmUtility.RestrictXmlfilename, message);
+          MessageBox.Show(message, caption);
           flag = false;
           this.btnReplace.Enabled = true;
           this.frpAppType.Enabled = true;
@@ -312,9 +312,9 @@ namespace TWS_Update_Utility
       this.ftpUserId = this.txtUserId.Text;
       this.ftpPassword = this.vbRf(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
       this.ftpServer = this.txtServer.Text;
-      string empty1 = string.Empty;
-      string empty2 = string.Empty;
-      string empty3 = string.Empty;
+      string fileName = string.Empty;
+      string message = string.Empty;
+      string caption = string.Empty;
       FileStream fileStream = null;
       StreamReader streamReader = null;
       this.lblStatus.Text = "Downloading files...";
@@ -338,29 +338,29 @@ namespace TWS_Update_Utility
         streamReader = new StreamReader(fileStream);
         while (!streamReader.EndOfStream)
         {
-          string[] strArray = streamReader.ReadLine().Split('|');
-          if (strArray.Length != 0)
+          string[] fields = streamReader.ReadLine().Split('|');
+          if (fields.Length != 0)
           {
-            empty1 = strArray[0].Trim();
+            fileName = fields[0].Trim();
           }
           else
           {
             this.lblStatus.Text = "FileName incorrect.";
             continue;
           }
-          if (!"true".Equals(empty1.Trim().ToLower()) && !"false".Equals(empty1.Trim().ToLower()))
+          if (!"true".Equals(fileName.Trim().ToLower()) && !"false".Equals(fileName.Trim().ToLower()))
           {
-            if (this.DownloadFile(empty1, ref this.ComponentsPath))
+            if (this.DownloadFile(fileName, ref this.ComponentsPath))
             {
-              empty2 = "File downloaded successfully";
-              this.LogInformation(empty1, empty2);
+              message = "File downloaded successfully";
+              this.LogInformation(fileName, message);
             }
             else
             {
-              empty2 = "Download for " + empty1 + " failed";
-              empty3 = "Error";
-              this.LogInformation(empty1, empty2);
-              MessageBox.Show(empty2, empty3);
+              message = "Download for " + fileName + " failed";
+              caption = "Error";
+              this.LogInformation(fileName, message);
+              MessageBox.Show(message, caption);
               this.isFileDownloaded = false;
               streamReader.Close();
               fileStream.Close();
@@ -578,7 +578,7 @@ namespace TWS_Update_Utility
       return flag;
     }
 
-    private bool DownloadFile(string pstrFileName, ref string pstrLocalFileName)
+    private bool DownloadFile(string pstrFileName, ref string pstrLocalFolder)
     {
       bool flag = false;
       try
@@ -586,12 +586,12 @@ namespace TWS_Update_Utility
         if (this.rbFTP.Checked)
         {
           string pstrftpFile = "ftp://" + this.ftpServer + "//" + this.RemotePath.Trim();
-          flag = this.FtpFileDownload(this.ftpServer, this.ftpUserId, this.ftpPassword, pstrftpFile + "\\" + pstrFileName, pstrLocalFileName + "\\" + pstrFileName, pstrFileName);
+          flag = this.FtpFileDownload(this.ftpServer, this.ftpUserId, this.ftpPassword, pstrftpFile + "\\" + pstrFileName, pstrLocalFolder + "\\" + pstrFileName, pstrFileName);
         }
         else
         {
           string serverFilePath = this.RemotePath.Trim();
-          flag = this.SFTPFileDownload(this.ftpServer, this.ftpPort, this.ftpUserId, this.ftpPassword, serverFilePath + pstrFileName, pstrLocalFileName + "\\" + pstrFileName, pstrFileName);
+          flag = this.SFTPFileDownload(this.ftpServer, this.ftpPort, this.ftpUserId, this.ftpPassword, serverFilePath + pstrFileName, pstrLocalFolder + "\\" + pstrFileName, pstrFileName);
         }
         return flag;
       }
@@ -659,13 +659,13 @@ namespace TWS_Update_Utility
       DES.Key3 = null;
       DES.PlainText = null;
       DES.CipherText = null;
-      byte[] numArray = null;
+      byte[] cipherBytes = null;
       try
       {
         if (!string.IsNullOrEmpty(lstrCipherText.Trim()))
         {
-          numArray = Encoding.Default.GetBytes(lstrCipherText);
-          frmUtility.f(ref DES, ref numArray[0], frmUtility.gshtDIR_REV_OBFUSCATE);
+          cipherBytes = Encoding.Default.GetBytes(lstrCipherText);
+          frmUtility.f(ref DES, ref cipherBytes[0], frmUtility.gshtDIR_REV_OBFUSCATE);
           DES.PlainText = this.getString(DES.PlainText).PadRight(frmUtility.DES_TEXT_LEN).ToCharArray();
           DES.Key1 = frmUtility.gstrKey1.ToCharArray();
           frmUtility.DES3_Decrypt(ref DES);
@@ -678,7 +678,7 @@ namespace TWS_Update_Utility
       }
       finally
       {
-        numArray = null;
+        cipherBytes = null;
       }
       return lstrPlainText;
     }
@@ -699,16 +699,16 @@ namespace TWS_Update_Utility
 
     private byte[] HexToBin(string lstrStrg)
     {
-      byte[] numArray1 = new byte[lstrStrg.Length / 2];
+      byte[] bytes = new byte[lstrStrg.Length / 2];
       int index = 0;
       try
       {
         for (int startIndex = 0; startIndex <= lstrStrg.Length - 1; startIndex += 2)
         {
-          numArray1[index] = Convert.ToByte(Convert.ToInt32(lstrStrg.Substring(startIndex, 2), 16));
+          bytes[index] = Convert.ToByte(Convert.ToInt32(lstrStrg.Substring(startIndex, 2), 16));
           ++index;
         }
-        return numArray1;
+        return bytes;
       }
       catch (Exception ex)
       {
@@ -723,15 +723,15 @@ namespace TWS_Update_Utility
       {
         XmlDocument doc = new XmlDocument();
         doc.Load(pstrApplicationPath);
-        foreach (XmlNode selectNode in doc.DocumentElement.SelectNodes("/LoginParameters"))
+        foreach (XmlNode node in doc.DocumentElement.SelectNodes("/LoginParameters"))
         {
-          this.User_Id = selectNode.SelectSingleNode("User_Id").InnerText;
-          this.Password = selectNode.SelectSingleNode("Password").InnerText;
-          this.Server = selectNode.SelectSingleNode("Server").InnerText;
-          this.Port = selectNode.SelectSingleNode("Port").InnerText;
-          this.RemotePath = selectNode.SelectSingleNode("remotePath").InnerText;
-          this.LDBpath = selectNode.SelectSingleNode("LDBpath").InnerText;
-          this.version_no = selectNode.SelectSingleNode("version_no").InnerText;
+          this.User_Id = node.SelectSingleNode("User_Id").InnerText;
+          this.Password = node.SelectSingleNode("Password").InnerText;
+          this.Server = node.SelectSingleNode("Server").InnerText;
+          this.Port = node.SelectSingleNode("Port").InnerText;
+          this.RemotePath = node.SelectSingleNode("remotePath").InnerText;
+          this.LDBpath = node.SelectSingleNode("LDBpath").InnerText;
+          this.version_no = node.SelectSingleNode("version_no").InnerText;
         }
       }
       catch (Exception ex)
@@ -762,17 +762,17 @@ namespace TWS_Update_Utility
 
     private bool DownloadFilenameFile()
     {
-      string str1 = string.Empty;
-      string str2 = string.Empty;
+      string message = string.Empty;
+      string caption = string.Empty;
       bool flag = true;
       try
       {
         if (!this.DownloadFile(frmUtility.filename, ref frmUtility.AppStartupPath))
         {
-          str1 = "Download for " + frmUtility.filename + " failed";
-          str2 = "Error";
-          this.LogInformation(frmUtility.filename, str1);
-          MessageBox.Show(str1, str2);
+          message = "Download for " + frmUtility.filename + " failed";
+          caption = "Error";
+          this.LogInformation(frmUtility.filename, message);
+          MessageBox.Show(message, caption);
           flag = false;
           this.btnReplace.Enabled = true;
           this.frpAppType.Enabled = true;
