@@ -23,7 +23,7 @@ namespace TWS_Update_Utility
     public const short gshtDIR_REV_OBFUSCATE = 1;
     private int ftpPort;
     private WebClient webclient = null;
-    private static SftpClient mobjRencii = null;
+    private static SftpClient mobjSftpClient = null;
     private string ftpUserId = string.Empty;
     private string ftpPassword = string.Empty;
     private string ftpServer = string.Empty;
@@ -279,7 +279,7 @@ namespace TWS_Update_Utility
       string message = string.Empty;
       string caption = string.Empty;
       this.ftpUserId = this.txtUserId.Text;
-      this.ftpPassword = this.vbRf(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
+      this.ftpPassword = this.DecryptPassword(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
       this.ftpServer = this.txtServer.Text;
       bool flag = true;
       try
@@ -310,7 +310,7 @@ namespace TWS_Update_Utility
     {
       this.isFileDownloaded = false;
       this.ftpUserId = this.txtUserId.Text;
-      this.ftpPassword = this.vbRf(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
+      this.ftpPassword = this.DecryptPassword(Encoding.Default.GetString(this.HexToBin(this.txtPassword.Text)));
       this.ftpServer = this.txtServer.Text;
       string fileName = string.Empty;
       string message = string.Empty;
@@ -532,16 +532,16 @@ namespace TWS_Update_Utility
       bool flag = false;
       try
       {
-        if (frmUtility.mobjRencii == null || !frmUtility.mobjRencii.IsConnected)
+        if (frmUtility.mobjSftpClient == null || !frmUtility.mobjSftpClient.IsConnected)
         {
           if (ftpPort != 0)
-            frmUtility.mobjRencii = new SftpClient(ftpHost, ftpPort, ftpUserid, ftpPassword);
+            frmUtility.mobjSftpClient = new SftpClient(ftpHost, ftpPort, ftpUserid, ftpPassword);
           else
-            frmUtility.mobjRencii = new SftpClient(ftpHost, ftpUserid, ftpPassword);
-          frmUtility.mobjRencii.Connect();
+            frmUtility.mobjSftpClient = new SftpClient(ftpHost, ftpUserid, ftpPassword);
+          frmUtility.mobjSftpClient.Connect();
           flag = true;
         }
-        else if (frmUtility.mobjRencii.IsConnected)
+        else if (frmUtility.mobjSftpClient.IsConnected)
           flag = true;
       }
       catch (Exception ex)
@@ -565,9 +565,9 @@ namespace TWS_Update_Utility
             flag = false;
           }
         }
-        else if (frmUtility.mobjRencii != null && frmUtility.mobjRencii.IsConnected)
+        else if (frmUtility.mobjSftpClient != null && frmUtility.mobjSftpClient.IsConnected)
         {
-          frmUtility.mobjRencii.Disconnect();
+          frmUtility.mobjSftpClient.Disconnect();
           flag = false;
         }
       }
@@ -616,12 +616,12 @@ namespace TWS_Update_Utility
       Stream stream = null;
       try
       {
-        if (frmUtility.mobjRencii != null && frmUtility.mobjRencii.IsConnected)
+        if (frmUtility.mobjSftpClient != null && frmUtility.mobjSftpClient.IsConnected)
         {
           if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
           {
             stream = File.Create(pstrLocalFileName);
-            frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
+            frmUtility.mobjSftpClient.DownloadFile(serverFilePath, stream);
             stream.Close();
             flag = true;
           }
@@ -632,7 +632,7 @@ namespace TWS_Update_Utility
           if (serverFilePath != "." && serverFilePath != ".." && !string.IsNullOrEmpty(serverFilePath))
           {
             stream = File.Create(pstrLocalFileName);
-            frmUtility.mobjRencii.DownloadFile(serverFilePath, stream);
+            frmUtility.mobjSftpClient.DownloadFile(serverFilePath, stream);
             stream.Close();
             flag = true;
           }
@@ -650,7 +650,7 @@ namespace TWS_Update_Utility
       return flag;
     }
 
-    private string vbRf(string lstrCipherText)
+    private string DecryptPassword(string lstrCipherText)
     {
       string lstrPlainText = null;
       frmUtility.DESSTRUCT DES;
@@ -817,12 +817,12 @@ namespace TWS_Update_Utility
       }
     }
 
-    private void metEnableDisableButtononForm(bool enableDisable)
+    private void metEnableDisableButtonOnForm(bool enableDisable)
     {
       try
       {
         if (this.InvokeRequired)
-          this.Invoke(new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm), enableDisable);
+          this.Invoke(new frmUtility.EnableDisableButton(this.metEnableDisableButtonOnForm), enableDisable);
         else
           this.btnReplace.Enabled = enableDisable;
       }
@@ -850,7 +850,7 @@ namespace TWS_Update_Utility
       try
       {
         this.writeFileNameEvent += new frmUtility.SetTextCallBack(this.writeFileName);
-        this.EnableDisableButtonEvent += new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm);
+        this.EnableDisableButtonEvent += new frmUtility.EnableDisableButton(this.metEnableDisableButtonOnForm);
         this.EnableDisableProgressBarEvent += new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar);
       }
       catch (Exception ex)
@@ -864,7 +864,7 @@ namespace TWS_Update_Utility
       try
       {
         this.writeFileNameEvent -= new frmUtility.SetTextCallBack(this.writeFileName);
-        this.EnableDisableButtonEvent -= new frmUtility.EnableDisableButton(this.metEnableDisableButtononForm);
+        this.EnableDisableButtonEvent -= new frmUtility.EnableDisableButton(this.metEnableDisableButtonOnForm);
         this.EnableDisableProgressBarEvent -= new frmUtility.EnableDisableProgressBar(this.metEnableDisableProgressBar);
       }
       catch (Exception ex)
@@ -873,7 +873,7 @@ namespace TWS_Update_Utility
       }
     }
 
-    private void frmLogon_Load(object sender, EventArgs e)
+    private void frmUtility_Load(object sender, EventArgs e)
     {
       this.ReadConfigSetting(this.XmlPathWithName);
       this.txtUserId.Text = this.User_Id;
@@ -1203,7 +1203,7 @@ namespace TWS_Update_Utility
       this.ShowIcon = false;
       this.Text = "TWS Update Utility";
       this.FormClosing += new FormClosingEventHandler(this.frmUtility_FormClosing);
-      this.Load += new EventHandler(this.frmLogon_Load);
+      this.Load += new EventHandler(this.frmUtility_Load);
       this.gbDownloadMethod.ResumeLayout(false);
       this.gbDownloadMethod.PerformLayout();
       this.frpAppType.ResumeLayout(false);
